@@ -38,7 +38,10 @@ namespace Unity.IL2CPP.Building.BuildMethods
 
         internal static int Main(string[] args)
         {
-            var options = args.Select(arg => arg.Split('=', 2)).ToDictionary(parts => parts[0], parts => parts.Length > 1 ? parts[1] : "");
+            // An option given twice takes its last value.
+            var options = new Dictionary<string, string>();
+            foreach (var parts in args.Select(arg => arg.Split('=', 2)))
+                options[parts[0]] = parts.Length > 1 ? parts[1] : "";
             var platform = s_Platforms.FirstOrDefault(p => p.Name == options.GetValueOrDefault("--platform"));
             var configuration = BuildConfiguration.Debug;
             if (options.Keys.Except(s_OptionNames).Any() || platform == null
