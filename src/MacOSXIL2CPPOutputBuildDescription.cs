@@ -68,12 +68,12 @@ namespace Unity.IL2CPP.Building.Platforms
             switch (file.FileName)
             {
                 case "mach-support-amd64.c":
-                    // The as-cast yields null for any other architecture type, or when the field
+                    // The type test is false for any other architecture type, or when the field
                     // is null. So on a target that is neither x64 nor x86, both Mach support files
                     // are dropped.
-                    return _architecture as x64Architecture != null;
+                    return _architecture is x64Architecture;
                 case "mach-support-x86.c":
-                    return _architecture as x86Architecture != null;
+                    return _architecture is x86Architecture;
                 // Any file not named above is treated as architecture-neutral and left to the
                 // platform check.
                 default:
@@ -125,9 +125,9 @@ namespace Unity.IL2CPP.Building.Platforms
             // Exactly one architecture define is emitted for x64 or x86, and none for any other
             // architecture. It uses the same type checks as source file selection, so the defines
             // and the kept Mach support file agree.
-            if (_architecture as x64Architecture != null)
+            if (_architecture is x64Architecture)
                 yield return "ARCHITECTURE_IS_AMD64=1";
-            else if (_architecture as x86Architecture != null)
+            else if (_architecture is x86Architecture)
                 yield return "ARCHITECTURE_IS_X86=1";
             // From here on, each entry is a fixed string that depends on neither the architecture
             // nor the runtime library, so the rest of the list is identical for every macOS build.
