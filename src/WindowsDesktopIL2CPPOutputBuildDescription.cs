@@ -60,7 +60,6 @@ namespace Unity.IL2CPP.Building.Platforms
                 // Used by GCPageAllocator
                 yield return new NPath("Mincore.lib");
 
-                // See [P3-159]
                 yield return new NPath("Psapi.lib");
             }
         }
